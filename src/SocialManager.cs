@@ -104,6 +104,7 @@ public class SocialManager : ScriptableObject {
             friendList = new List<Friend>();
             NetworkHelper.SendReceiveData("GetFriendList", JsonHelper.EmptyParameters, delegate(Friend[] receivedData, string str) {
                 friendList = new List<Friend>(receivedData);
+                friendInited = true;
                 // onGet is left to the per-network processing. None, GP and GC never call it here.
                 if (socialType == SocialType.FB) {
                     ProcessFBFriends(onGet);
@@ -139,6 +140,7 @@ public class SocialManager : ScriptableObject {
                             callback();
                         }
                     });
+                    continue;
                 }
                 
                 initLeft--;
@@ -160,9 +162,32 @@ public class SocialManager : ScriptableObject {
                 // The "vk" prefix is removed, so "vk777" becomes "777".
                 vkids.Add(friend.socialId.Replace("vk", string.Empty));
             }
+
+            // Sets each friend's picture, and the name of a friend with negative activity, then
+            // completes, after an error reply too.
+            VkApi.VkApiInstance.Call(new VKRequest {
+                url = "users.get?user_ids=" + string.Join(",", vkids) + "&fields=photo_100",
+                CallBackFunction = delegate(VKRequest r) {
+                    if (r.error != null) {
+                        Debug.Log(r.error.error_msg);
+                    } else {
+                        var dict = MiniJSON.Json.Deserialize(r.response) as Dictionary<string, object>;
+                        foreach (var u in (List<object>)dict["response"]) {
+                            var user = VKUser.Deserialize(u);
+                            var friend = friendList.Find(f => f.socialId.Replace("vk", string.Empty) == user.id.ToString());
+                            friend.pic = user.photo_100;
+                            if (friend.activity < 0) {
+                                friend.name = user.first_name + " " + user.last_name;
+                            }
+                        }
+                    }
+                    callback();
+                }
+            });
         }
         
         private void ProcessOKFriends(Action callback) {
+            callback();
         }
     }
     
@@ -360,6 +385,7 @@ public class SocialManager : ScriptableObject {
         } else if (st == SocialType.VK) {
             socialType = SocialType.VK;
             vkapi = VkApi.VkApiInstance;
+            sets = vkapi.settings;
             if (onInit != null) {
                 onInit();
             }
@@ -437,7 +463,6 @@ public class SocialManager : ScriptableObject {
 
     public void VKLogOut() {
         vkapi.Logout();
-        // sets must be assigned before logout, or this throws.
         sets.forceOAuth = true;
         sets.revoke = true;
     }
@@ -599,8 +624,7 @@ public class SocialManager : ScriptableObject {
                     if (responseObject.TryGetValue("to", out friends)) {
                         int max = int.Parse(FriendSelectorMax);
                         var idList = new List<string>();
-                        // Assumes "to" deserializes as a string array.
-                        foreach (var c in (string[])friends) {
+                        foreach (var c in (System.Collections.IEnumerable)friends) {
                             if (max < 1) {
                                 continue;
                             }
@@ -617,7 +641,7 @@ public class SocialManager : ScriptableObject {
 
     private void GetFriendsFB(Action<List<object>> onGet, Action onError) {
         // Request player info and profile picture
-        string query = "/v2.5/me?fields=id,name,friends.limit("+MAX_USERS.ToString()+").fields(name,id,picture.width(128).height(128)))";
+        string query = "/v2.5/me?fields=id,name,friends.limit("+MAX_USERS.ToString()+").fields(name,id,picture.width(128).height(128))";
                 
         FB.API(query, HttpMethod.GET, delegate(FBResult result) {
             APICallback(result, onGet, onError);
