@@ -54,9 +54,8 @@ public class SocialManager : ScriptableObject {
                     if (onGet != null) {
                         onGet(receivedData);
                     }
+                    Debug.Log(receivedData.ErrorKey);
                 }
-                
-                Debug.Log(receivedData.ErrorKey);
             }, onError, onFail);
         }
         
@@ -77,8 +76,8 @@ public class SocialManager : ScriptableObject {
                     if (onGet != null) {
                         onGet(receivedData);
                     }
+                    Debug.Log(receivedData.ErrorKey);
                 }
-                Debug.Log(receivedData.ErrorKey);
             }, onError, onFail);
         }
         
@@ -102,10 +101,12 @@ public class SocialManager : ScriptableObject {
             // The list is reset before the request so that readers see an empty list instead of an
             // old one while they wait. The reply then replaces it whole.
             friendList = new List<Friend>();
+            onGet = onGet ?? delegate {};
             NetworkHelper.SendReceiveData("GetFriendList", JsonHelper.EmptyParameters, delegate(Friend[] receivedData, string str) {
                 friendList = new List<Friend>(receivedData);
                 friendInited = true;
-                // onGet is left to the per-network processing. None, GP and GC never call it here.
+                // onGet, empty when none is given, is left to the per-network processing. None, GP
+                // and GC never call it here.
                 if (socialType == SocialType.FB) {
                     ProcessFBFriends(onGet);
                 }
@@ -282,7 +283,8 @@ public class SocialManager : ScriptableObject {
     
     /// <summary>
     /// Clears all static state and the instance, so the next Instance access builds a new manager
-    /// and reads the saved login again. Google Play is also flagged for relinking.
+    /// and reads the saved login again. Google Play is also flagged for relinking, and this
+    /// manager's connection handler is removed.
     /// </summary>
     public void Disappear() {
         SocialManager.socialType = SocialType.None;
@@ -291,6 +293,7 @@ public class SocialManager : ScriptableObject {
         SocialManager.friendList = null;
         SocialManager.socialFriendList = null;
         Tanks.Heap.GPNeedLink = true;
+        GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
         SocialManager.instance = null;
 
     }
@@ -359,8 +362,9 @@ public class SocialManager : ScriptableObject {
     
     public void Init(SocialType st, Action onInit = null) {
         Debug.Log("SM init!");
-        // This Google Play part runs on every call, before the inited check, and each call adds
-        // the handler again.
+        // This Google Play part runs on every call, before the inited check. The handler is
+        // removed first so that it is added only once.
+        GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
         GooglePlayConnection.ActionConnectionResultReceived += ActionConnectionResultReceived;
         if (Singleton<GooglePlayConnection>.Instance.IsInitialized && GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED) {
             Singleton<GooglePlayConnection>.Instance.Connect();

@@ -144,6 +144,7 @@ public class GameTests : IDisposable {
     public void FacebookFriendListGetsPicturesAndNamesBeforeCallback() {
         var ready = new List<bool>();
         LogInFacebook(2);
+        SocialManager.Instance.GetFriendList();
         SocialManager.Instance.GetFriendList(delegate { ready.Add(false); });
         SocialService.Instance.AddFriends(new List<string> { "fb1" });
         server.friends.Add(JObject.FromObject(new Friend { socialId = "fb2", name = "Known", activity = 3 }));
