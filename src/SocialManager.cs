@@ -29,7 +29,7 @@ public class SocialManager : ScriptableObject {
         
         public void CheckFriends(Action onComplete = null, Action<string> onGet = null, Action<RequestResult> onError = null, Action<string> onFail = null) {
             NetworkHelper.SendReceiveData("CheckFriends", JsonHelper.EmptyParameters,
-            delegate(string receivedData, string str) {
+            delegate(string receivedData, string serverTime) {
                 if (onComplete != null) {
                     onComplete();
                 }
@@ -46,7 +46,7 @@ public class SocialManager : ScriptableObject {
         public void ClaimGoldReward(Action onComplete = null, Action<RequestResult> onGet = null, Action<RequestResult> onError = null, Action<string> onFail = null) {
             // The request carries no amount. The gold credited on the client comes from the caller
             // of SocialManager.ClaimReward.
-            NetworkHelper.SendReceiveData("ClaimReward", JsonHelper.EmptyParameters, delegate(RequestResult receivedData, string str) {
+            NetworkHelper.SendReceiveData("ClaimReward", JsonHelper.EmptyParameters, delegate(RequestResult receivedData, string serverTime) {
                 if (onComplete != null) {
                     onComplete();
                 }
@@ -65,7 +65,7 @@ public class SocialManager : ScriptableObject {
             // string. "sl" carries the friend ids, which appRequestCallback prefixes with "fb".
             parameters.Add("id", string.Empty + Query.instance.CurrentUser.id);
             parameters.Add("sl", friends.ToArray());
-            NetworkHelper.SendReceiveData("AddFriends", JsonHelper.ToJson(parameters), delegate(RequestResult receivedData, string str) {
+            NetworkHelper.SendReceiveData("AddFriends", JsonHelper.ToJson(parameters), delegate(RequestResult receivedData, string serverTime) {
                 // Analytics counts the friends sent, before any callback, on every reply.
                 AnaliticsManager.FriendInvite(friends.Count());
                 if (onComplete != null) {
@@ -84,7 +84,7 @@ public class SocialManager : ScriptableObject {
         public void DeleteFriend(string friendId, Action onComplete = null, Action<RequestResult> onGet = null, Action<RequestResult> onError = null, Action<string> onFail = null) {
             var parameters = new Dictionary<string, string>();
             parameters.Add("s", friendId);
-            NetworkHelper.SendReceiveData("DeleteFriend", JsonHelper.ToJson(parameters), delegate(RequestResult receivedData, string str) {
+            NetworkHelper.SendReceiveData("DeleteFriend", JsonHelper.ToJson(parameters), delegate(RequestResult receivedData, string serverTime) {
                 if (onComplete != null) {
                     onComplete();
                 }
@@ -102,7 +102,7 @@ public class SocialManager : ScriptableObject {
             // old one while they wait. The reply then replaces it whole.
             friendList = new List<Friend>();
             onGet = onGet ?? delegate {};
-            NetworkHelper.SendReceiveData("GetFriendList", JsonHelper.EmptyParameters, delegate(Friend[] receivedData, string str) {
+            NetworkHelper.SendReceiveData("GetFriendList", JsonHelper.EmptyParameters, delegate(Friend[] receivedData, string serverTime) {
                 friendList = new List<Friend>(receivedData);
                 friendInited = true;
                 // onGet, empty when none is given, is left to the per-network processing. None, GP
@@ -299,11 +299,11 @@ public class SocialManager : ScriptableObject {
     }
     
     /// <summary>
-    /// k, when given, overrides the saved login. An empty or unknown prefix gives None, and GP or
-    /// GC are never returned.
+    /// playerLogin, when given, overrides the saved login. An empty or unknown prefix gives None,
+    /// and GP or GC are never returned.
     /// </summary>
-    public static SocialType GetSocialTypeByLoginPrefix(string k = null) {
-        var login = k ?? PlayerPrefs.GetString("PlayerLogin", string.Empty);
+    public static SocialType GetSocialTypeByLoginPrefix(string playerLogin = null) {
+        var login = playerLogin ?? PlayerPrefs.GetString("PlayerLogin", string.Empty);
         if (login.StartsWith("vk")) {
             return SocialType.VK;
         } else if (login.StartsWith("fb")) {
@@ -485,8 +485,8 @@ public class SocialManager : ScriptableObject {
         if (socialType == SocialType.FB) {
             GetFriendsFB(delegate(List<object> friends) {
                 socialFriendList = new List<SocialFriend>();
-                foreach (object c in friends) {
-                    SocialFriend sf = new SocialFriend(c);                  
+                foreach (object friend in friends) {
+                    SocialFriend sf = new SocialFriend(friend);                  
                     socialFriendList.Add(sf);
                 }
                 
@@ -628,11 +628,11 @@ public class SocialManager : ScriptableObject {
                     if (responseObject.TryGetValue("to", out friends)) {
                         int max = int.Parse(FriendSelectorMax);
                         var idList = new List<string>();
-                        foreach (var c in (System.Collections.IEnumerable)friends) {
+                        foreach (var id in (System.Collections.IEnumerable)friends) {
                             if (max < 1) {
                                 continue;
                             }
-                            idList.Add("fb" + c);
+                            idList.Add("fb" + id);
                             max--;
                         }
                         
