@@ -544,19 +544,17 @@ public class SocialManager : ScriptableObject {
             // facebook login success!
             inited = true;
         } else {
-            Action al;
             if (FB.UserId == string.Empty) {
-                al = delegate {};
-                DialogScreen.ShowInfo(Localization.Get("ERRPWD"), "FACEBOOK", "Ok", null, al);
+                DialogScreen.ShowInfo(Localization.Get("ERRPWD"), "FACEBOOK", "Ok", null, delegate {});
             } else {
-                al = delegate {};
-                DialogScreen.ShowInfo(result.Error, "FACEBOOK", "Ok", null, al);
+                DialogScreen.ShowInfo(result.Error, "FACEBOOK", "Ok", null, delegate {});
             }
         }
     }
 
     private void CallAppRequestAsFriendSelector(Action callback = null)
-    {        if (friendList.Count > 19) {
+    {
+        if (friendList.Count > 19) {
             // Skips when the list already has 20 or more friends, which matches MAX_USERS.
             return;
         }
@@ -782,10 +780,8 @@ public class SocialManager : ScriptableObject {
         var parameters = new Dictionary<string, string>();
         // The count is sent as a string under "j". The reply is not used.
         parameters.Add("j", string.Empty + count);
-        string command = "InviteFriends";
-        string parametersJson = JsonHelper.ToJson(parameters);
-        NetworkHelper.SendReceiveData(command, parametersJson, delegate(RequestResult receivedData, string serverTime) {
-            if ((receivedData != null)) {
+        NetworkHelper.SendReceiveData("InviteFriends", JsonHelper.ToJson(parameters), delegate(RequestResult receivedData, string serverTime) {
+            if (receivedData != null) {
             }
         }, null);
     }
